@@ -48,6 +48,7 @@ namespace MQXMLReaderEF
         public void Form1_Load(object sender, EventArgs e)
         {
             Logger.WriteText("Timer run...");
+            RunTimer();
         }
 
 
@@ -338,7 +339,7 @@ namespace MQXMLReaderEF
                             // File.Move throws if a file with the same name was already archived
                             // today. The catch then returns 0, and the remaining files stay in the
                             // scan folder although they were already imported.
-                            File.Move(file.FullName, ArcDirPath + @"\" + file.Name);
+                            File.Move(file.FullName, Path.Combine(ArcDirPath, file.Name));
                         }
 
                         Logger.WriteText("File move done : " + ArcDirPath);
@@ -448,6 +449,7 @@ namespace MQXMLReaderEF
             m_id_s1.Add("456123");
 
             string result_xml = XMlOutputFeed.CreateXMLfeed(m_id_s1, "ERP", "MATERIAL", "000000000000000000000000000001964003");
+            Logger.WriteText(result_xml);
         }
 
         private void button4_Click_1(object sender, EventArgs e)   //XMLFeed
