@@ -201,7 +201,7 @@ namespace MQXMLReaderEF
                         }
                         else
                         {
-                            Logger.WriteText(" CFO empty MDM_ID : " + book1.Item);
+                            Logger.WriteText(" CFO empty MDM_ID : " + item44);
                         }
                     // Counts every item reached, including skipped and already stored ones.
                     item_counter++;
@@ -257,13 +257,14 @@ namespace MQXMLReaderEF
 
 
         /// <summary>
-        /// There is no catch here. A parse or insert error propagates to GetMqData and ends the
-        /// whole batch.
+        /// A parse or insert error is logged and ends only this message.
         /// </summary>
         private void Download_CLUSTER(string replacement)   //CLUSTER
         {
-            using (TextReader reader99 = new StringReader(replacement))
+            try
             {
+                using (TextReader reader99 = new StringReader(replacement))
+                {
                 XmlSerializer serializer99 = new XmlSerializer(typeof(SubXML_CLUSTER.Mt_queryRequest));
                 SubXML_CLUSTER.Mt_queryRequest book1 = (SubXML_CLUSTER.Mt_queryRequest)serializer99.Deserialize(reader99);
 
@@ -283,6 +284,11 @@ namespace MQXMLReaderEF
                     }
 
                 item_counter1++;
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.WriteText("Download_CLUSTER error : " + e.Message);
             }
         }
 
@@ -631,11 +637,17 @@ namespace MQXMLReaderEF
             {
                 Logger.WriteText("InsertDIVISION error : " + err.Message);
             }
+            finally
+            {
+                // The shared context tracks no row after its save, so a row that failed is not sent
+                // again with the next one, and a key that Clean emptied can be inserted again.
+                foreach (var entry in _context.ChangeTracker.Entries().ToList()) entry.State = System.Data.Entity.EntityState.Detached;
+            }
         }
 
         public void InsertCLUSTER(string Mdm_id, string Portal_Id, string Claster_sap, string Name, string Division_id, string Mr_id, string Naming)
         {
-            // Same catch rule as InsertDIVISION.
+            // Same catch and finally as InsertDIVISION.
             try
             {
                 var Insert = _context.Set<CLUSTER>();
@@ -657,13 +669,17 @@ namespace MQXMLReaderEF
             {
                 Logger.WriteText("InsertCLUSTER error : " + err.Message);
             }
+            finally
+            {
+                foreach (var entry in _context.ChangeTracker.Entries().ToList()) entry.State = System.Data.Entity.EntityState.Detached;
+            }
         }       
         // ************* CFO ************************   
 
         public void InsertCFO(string Mdm_id, string Type, string Name, string Description, string Status_, string Status_act,
             string Cur_cluster, string Cur_division, string Cur_mr, string Fster_d, string Fster)           
         {
-            // Same catch rule as InsertDIVISION.
+            // Same catch and finally as InsertDIVISION.
             try
             {
                 var Insert = _context.Set<CFO>();
@@ -688,6 +704,10 @@ namespace MQXMLReaderEF
             catch(System.Data.Entity.Core.EntityException err)
             {
                 Logger.WriteText("InsertCFO error : " + err.Message);
+            }
+            finally
+            {
+                foreach (var entry in _context.ChangeTracker.Entries().ToList()) entry.State = System.Data.Entity.EntityState.Detached;
             }
         }
         

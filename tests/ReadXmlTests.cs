@@ -50,5 +50,39 @@ namespace MQXMLReaderEF.Tests
             Assert.Contains(" CFO count:  3", Log);
             Assert.DoesNotContain("error", Log);
         }
+
+        [Fact]
+        public async Task ARowThatFailsToSaveIsNotSentAgainAndACleanedKeyCanBeImportedAgain()
+        {
+            Drop("long.xml", "CFO", CfoItem("R-CFO-5").Replace("<FSTER>F</FSTER>", "<FSTER>LONGER THAN TEN</FSTER>"));
+            Assert.Equal(1, await new FormMain().ReadXMLDir());
+            Drop("next.xml", "CFO", CfoItem("R-CFO-6"));
+            Assert.Equal(1, await new FormMain().ReadXMLDir());
+            Assert.False(repo.check_MDM_ID("R-CFO-5"));
+            Assert.True(repo.check_MDM_ID("R-CFO-6"));
+
+            using (FormMain form = new FormMain())
+            {
+                form.Show();
+                Click(form, "Clean");
+            }
+            Drop("again.xml", "CFO", CfoItem("R-CFO-6") + CfoItem("R-CFO-7"));
+            Assert.Equal(1, await new FormMain().ReadXMLDir());
+            Assert.True(repo.check_MDM_ID("R-CFO-7"));
+        }
+
+        [Fact]
+        public async Task AClusterMessageThatFailsIsLoggedAndLeftOutOfTheNextScan()
+        {
+            Drop("bad.xml", "CLUSTER", "<Item><MDM_ID>R-C</MDM_ID><PORTAL_ID>R-CL-2</PORTAL_ID></Item>");
+            Assert.Equal(1, await new FormMain().ReadXMLDir());
+            Assert.Contains("Download_CLUSTER error", Log);
+            Assert.Contains(" CLUSTER count:  0", Log);
+
+            Drop("good.xml", "CLUSTER", "<Item><MDM_ID>R-C</MDM_ID><PORTAL_ID>R-CL-3</PORTAL_ID><CLASTER_SAP>S</CLASTER_SAP>" +
+                "<NAME>N</NAME><DIVISION_ID>R-D</DIVISION_ID><MR_ID>M</MR_ID><NAMING>X</NAMING></Item>");
+            Assert.Equal(1, await new FormMain().ReadXMLDir());
+            Assert.True(repo.check_Portal_ID_CLUSTER("R-CL-3"));
+        }
     }
 }
