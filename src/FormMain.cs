@@ -27,12 +27,12 @@ namespace MQXMLReaderEF
         }
 
         /// <summary>
-        /// Per-type counts that GetMqData logs and resets: item_counter for CFO items,
-        /// item_counter1 for CLUSTER messages, item_counter2 for DIVISION messages.
+        /// Per-type counts that GetMqData logs and resets: cfo_counter for CFO items,
+        /// cluster_counter for CLUSTER messages, division_counter for DIVISION messages.
         /// </summary>
-        static int item_counter = 0;
-        static int item_counter1 = 0;
-        static int item_counter2 = 0;
+        static int cfo_counter = 0;
+        static int cluster_counter = 0;
+        static int division_counter = 0;
         static MqRepo dbwork = new MqRepo();
 
         /// <summary>
@@ -101,8 +101,8 @@ namespace MQXMLReaderEF
         /// </summary>
         private void GetMqData()
         {
-            string replacement = "";
-            string replacement1 = "";
+            string container = "";
+            string payload = "";
 
             try
             {
@@ -113,27 +113,27 @@ namespace MQXMLReaderEF
                         // Envelopes without a header are skipped and not logged.
                         if (item.MessageHeader != null)
                         {
-                            replacement = item.MessageContainer.Container;
+                            container = item.MessageContainer.Container;
                             // Tabs, CR and LF are stripped before the payload is parsed again, so
                             // "<Item>\r\n\t<NAME>" becomes "<Item><NAME>". Line breaks inside text
                             // values go too, joining the lines. Spaces are kept.
-                            replacement1 = Regex.Replace(replacement, @"\t|\n|\r", "");   //******* remove extra symbols *****
+                            payload = Regex.Replace(container, @"\t|\n|\r", "");   //******* remove extra symbols *****
 
                             // Exact, case-sensitive match. Any other value is only logged.
                             if (item.MessageHeader.ServiceInterface == "CFO")
                             {
 
-                                Download_CFO(replacement1);
+                                Download_CFO(payload);
 
                             }
                             else if (item.MessageHeader.ServiceInterface == "DIVISION")
                             {                                
 
-                                Download_DIVISION(replacement1);
+                                Download_DIVISION(payload);
                             }
                             else if (item.MessageHeader.ServiceInterface == "CLUSTER")
                             {
-                                Download_CLUSTER(replacement1);
+                                Download_CLUSTER(payload);
                             }
                             else
                             {
@@ -143,14 +143,14 @@ namespace MQXMLReaderEF
                     }
                 }
 
-                Logger.WriteText(" CFO count:  " + item_counter);
-                item_counter = 0;
+                Logger.WriteText(" CFO count:  " + cfo_counter);
+                cfo_counter = 0;
 
-                Logger.WriteText(" CLUSTER count:  " + item_counter1);
-                item_counter1 = 0;
+                Logger.WriteText(" CLUSTER count:  " + cluster_counter);
+                cluster_counter = 0;
 
-                Logger.WriteText(" DIVISION count:  " + item_counter2);
-                item_counter2 = 0;
+                Logger.WriteText(" DIVISION count:  " + division_counter);
+                division_counter = 0;
 
                 MqData.Clear();
 
@@ -167,44 +167,44 @@ namespace MQXMLReaderEF
         /// yet stored is inserted. Only FSTER may be absent; any other missing element throws, is
         /// logged, and drops the remaining items of this message.
         /// </summary>
-        private void Download_CFO(string replacement)    //CFO
+        private void Download_CFO(string payload)    //CFO
         {
             try
             {
 
-                using (TextReader reader99 = new StringReader(replacement))
+                using (TextReader reader = new StringReader(payload))
                 {
-                XmlSerializer serializer99 = new XmlSerializer(typeof(SubXML_CFO.Mt_queryRequest));
-                SubXML_CFO.Mt_queryRequest book1 = (SubXML_CFO.Mt_queryRequest)serializer99.Deserialize(reader99);
+                XmlSerializer serializer = new XmlSerializer(typeof(SubXML_CFO.Mt_queryRequest));
+                SubXML_CFO.Mt_queryRequest message = (SubXML_CFO.Mt_queryRequest)serializer.Deserialize(reader);
 
-                foreach (SubXML_CFO.Item item44 in book1.Item)
+                foreach (SubXML_CFO.Item item in message.Item)
                 {
-                        if (!string.IsNullOrEmpty(item44.MDM_ID.Text))
+                        if (!string.IsNullOrEmpty(item.MDM_ID.Text))
                         {
                             // Each insert saves at once, so an MDM_ID repeated later in the same
                             // batch is found here and skipped.
-                            if (dbwork.check_MDM_ID(item44.MDM_ID.Text) == false)
+                            if (dbwork.check_MDM_ID(item.MDM_ID.Text) == false)
                             {
-                                if (item44.FSTER != null)
+                                if (item.FSTER != null)
                                 {
-                                    dbwork.InsertCFO(item44.MDM_ID.Text, item44.TYPE.Text, item44.NAME.Text, item44.DESCRIPTION.Text,
-                                        item44.STATUS.Text, item44.STATUS_ACT.Text, item44.CURR_CLUSTER.Text, item44.CURR_DIVISION.Text,
-                                        item44.CURR_MR.Text, item44.FSTER_D.Text, item44.FSTER.Text);
+                                    dbwork.InsertCFO(item.MDM_ID.Text, item.TYPE.Text, item.NAME.Text, item.DESCRIPTION.Text,
+                                        item.STATUS.Text, item.STATUS_ACT.Text, item.CURR_CLUSTER.Text, item.CURR_DIVISION.Text,
+                                        item.CURR_MR.Text, item.FSTER_D.Text, item.FSTER.Text);
                                 }
                                 else
                                 {
-                                    dbwork.InsertCFO(item44.MDM_ID.Text, item44.TYPE.Text, item44.NAME.Text, item44.DESCRIPTION.Text,
-                                        item44.STATUS.Text, item44.STATUS_ACT.Text, item44.CURR_CLUSTER.Text, item44.CURR_DIVISION.Text,
-                                        item44.CURR_MR.Text, item44.FSTER_D.Text, "");
+                                    dbwork.InsertCFO(item.MDM_ID.Text, item.TYPE.Text, item.NAME.Text, item.DESCRIPTION.Text,
+                                        item.STATUS.Text, item.STATUS_ACT.Text, item.CURR_CLUSTER.Text, item.CURR_DIVISION.Text,
+                                        item.CURR_MR.Text, item.FSTER_D.Text, "");
                                 }
                             }
                         }
                         else
                         {
-                            Logger.WriteText(" CFO empty MDM_ID : " + item44);
+                            Logger.WriteText(" CFO empty MDM_ID : " + item);
                         }
                     // Counts every item reached, including skipped and already stored ones.
-                    item_counter++;
+                    cfo_counter++;
                 }
                 }
             }
@@ -217,34 +217,34 @@ namespace MQXMLReaderEF
         /// <summary>
         /// A DIVISION payload deserializes to a single Item, so one message adds at most one row.
         /// </summary>
-        private void Download_DIVISION(string replacement)  //DIVISION
+        private void Download_DIVISION(string payload)  //DIVISION
         {
             try
             {
 
-                using (TextReader reader99 = new StringReader(replacement))
+                using (TextReader reader = new StringReader(payload))
                 {
-                XmlSerializer serializer99 = new XmlSerializer(typeof(SubXML_DIVISION.Mt_queryRequest));
-                SubXML_DIVISION.Mt_queryRequest book1 = (SubXML_DIVISION.Mt_queryRequest)serializer99.Deserialize(reader99);
+                XmlSerializer serializer = new XmlSerializer(typeof(SubXML_DIVISION.Mt_queryRequest));
+                SubXML_DIVISION.Mt_queryRequest message = (SubXML_DIVISION.Mt_queryRequest)serializer.Deserialize(reader);
 
-                    if (!string.IsNullOrEmpty(book1.Item.PORTAL_ID.Text))
+                    if (!string.IsNullOrEmpty(message.Item.PORTAL_ID.Text))
                     {
-                        if (dbwork.check_Portal_ID_DIVISION(book1.Item.PORTAL_ID.Text) == false)
+                        if (dbwork.check_Portal_ID_DIVISION(message.Item.PORTAL_ID.Text) == false)
                         {
 
-                            dbwork.InsertDIVISION(book1.Item.MDM_ID.Text, book1.Item.PORTAL_ID.Text, book1.Item.DIVISION_SAP.Text, book1.Item.NAME.Text, book1.Item.MR_ID.Text,
-                                book1.Item.NAMING.Text);
+                            dbwork.InsertDIVISION(message.Item.MDM_ID.Text, message.Item.PORTAL_ID.Text, message.Item.DIVISION_SAP.Text, message.Item.NAME.Text, message.Item.MR_ID.Text,
+                                message.Item.NAMING.Text);
                         }
 
                     }
                     else
                     {
-                        Logger.WriteText(" DIVISION empty PORTAL_ID : " + book1.Item);
+                        Logger.WriteText(" DIVISION empty PORTAL_ID : " + message.Item);
                     }
 
 
                 // Counts messages, not inserted rows.
-                item_counter2++;
+                division_counter++;
                 }
             }
             catch (Exception e)
@@ -259,31 +259,31 @@ namespace MQXMLReaderEF
         /// <summary>
         /// A parse or insert error is logged and ends only this message.
         /// </summary>
-        private void Download_CLUSTER(string replacement)   //CLUSTER
+        private void Download_CLUSTER(string payload)   //CLUSTER
         {
             try
             {
-                using (TextReader reader99 = new StringReader(replacement))
+                using (TextReader reader = new StringReader(payload))
                 {
-                XmlSerializer serializer99 = new XmlSerializer(typeof(SubXML_CLUSTER.Mt_queryRequest));
-                SubXML_CLUSTER.Mt_queryRequest book1 = (SubXML_CLUSTER.Mt_queryRequest)serializer99.Deserialize(reader99);
+                XmlSerializer serializer = new XmlSerializer(typeof(SubXML_CLUSTER.Mt_queryRequest));
+                SubXML_CLUSTER.Mt_queryRequest message = (SubXML_CLUSTER.Mt_queryRequest)serializer.Deserialize(reader);
 
-                    if (!string.IsNullOrEmpty(book1.Item.PORTAL_ID.Text))
+                    if (!string.IsNullOrEmpty(message.Item.PORTAL_ID.Text))
                     {
-                        if (dbwork.check_Portal_ID_CLUSTER(book1.Item.PORTAL_ID.Text) == false)
+                        if (dbwork.check_Portal_ID_CLUSTER(message.Item.PORTAL_ID.Text) == false)
                         {
 
-                            dbwork.InsertCLUSTER(book1.Item.MDM_ID.Text, book1.Item.PORTAL_ID.Text, book1.Item.CLASTER_SAP.Text, book1.Item.NAME.Text, book1.Item.DIVISION_ID.Text, book1.Item.MR_ID.Text,
-                                book1.Item.NAMING.Text);
+                            dbwork.InsertCLUSTER(message.Item.MDM_ID.Text, message.Item.PORTAL_ID.Text, message.Item.CLASTER_SAP.Text, message.Item.NAME.Text, message.Item.DIVISION_ID.Text, message.Item.MR_ID.Text,
+                                message.Item.NAMING.Text);
                         }
 
                     }
                     else
                     {
-                        Logger.WriteText(" CLUSTER empty PORTAL_ID : " + book1.Item);
+                        Logger.WriteText(" CLUSTER empty PORTAL_ID : " + message.Item);
                     }
 
-                item_counter1++;
+                cluster_counter++;
                 }
             }
             catch (Exception e)
@@ -303,7 +303,7 @@ namespace MQXMLReaderEF
         {
             string FilesDirName = "";
 
-            string configvalue1 = ConfigurationManager.AppSettings["ScanFilesDirPath"];
+            string ScanDirPath = ConfigurationManager.AppSettings["ScanFilesDirPath"];
 
        
             
@@ -311,9 +311,9 @@ namespace MQXMLReaderEF
             try
             {
         
-                if (!string.IsNullOrEmpty(configvalue1))
+                if (!string.IsNullOrEmpty(ScanDirPath))
                 {
-                    DirectoryInfo di = new DirectoryInfo(configvalue1);
+                    DirectoryInfo di = new DirectoryInfo(ScanDirPath);
                     // With a three-letter extension pattern, GetFiles also matches longer
                     // extensions that begin with it, such as .xmlx.
                     FileInfo[] Files = di.GetFiles("*.xml");
@@ -450,11 +450,11 @@ namespace MQXMLReaderEF
 
         void XML_request_doc_test()
         {
-            List<string> m_id_s1 = new List<string>();
-            m_id_s1.Add("123456");
-            m_id_s1.Add("456123");
+            List<string> mdm_ids = new List<string>();
+            mdm_ids.Add("123456");
+            mdm_ids.Add("456123");
 
-            string result_xml = XMlOutputFeed.CreateXMLfeed(m_id_s1, "ERP", "MATERIAL", "000000000000000000000000000001964003");
+            string result_xml = XMlOutputFeed.CreateXMLfeed(mdm_ids, "ERP", "MATERIAL", "000000000000000000000000000001964003");
             Logger.WriteText(result_xml);
         }
 
@@ -566,9 +566,9 @@ namespace MQXMLReaderEF
         /// </summary>
         public bool check_Portal_ID_DIVISION(string PORTAL_ID_)
         {
-            var portal_id_1 = new System.Data.SqlClient.SqlParameter("@portal_id_", PORTAL_ID_);
+            var portal_id = new System.Data.SqlClient.SqlParameter("@portal_id_", PORTAL_ID_);
 
-            var existing_DIVISION = _context.Database.SqlQuery<DIVISION>("SELECT * FROM DIVISION WHERE PORTAL_ID = @portal_id_", portal_id_1);                
+            var existing_DIVISION = _context.Database.SqlQuery<DIVISION>("SELECT * FROM DIVISION WHERE PORTAL_ID = @portal_id_", portal_id);                
 
             if (existing_DIVISION.Any())
             {
@@ -580,9 +580,9 @@ namespace MQXMLReaderEF
         public bool check_MDM_ID(string MDM_ID_)
         {
 
-            var mdm_id_1 = new System.Data.SqlClient.SqlParameter("@mdm_id_", MDM_ID_);
+            var mdm_id = new System.Data.SqlClient.SqlParameter("@mdm_id_", MDM_ID_);
 
-            var query = _context.Database.SqlQuery<CFO>("SELECT * FROM CFO WHERE MDM_ID = @mdm_id_", mdm_id_1);
+            var query = _context.Database.SqlQuery<CFO>("SELECT * FROM CFO WHERE MDM_ID = @mdm_id_", mdm_id);
 
             if (query.Any())
             {
@@ -596,9 +596,9 @@ namespace MQXMLReaderEF
         public bool check_Portal_ID_CLUSTER(string PORTAL_ID_)
         {
 
-            var portal_id_1 = new System.Data.SqlClient.SqlParameter("@portal_id_", PORTAL_ID_);
+            var portal_id = new System.Data.SqlClient.SqlParameter("@portal_id_", PORTAL_ID_);
 
-            var query = _context.Database.SqlQuery<CLUSTER>("SELECT * FROM CLUSTER WHERE PORTAL_ID = @portal_id_", portal_id_1);
+            var query = _context.Database.SqlQuery<CLUSTER>("SELECT * FROM CLUSTER WHERE PORTAL_ID = @portal_id_", portal_id);
 
             if (query.Any())
             {
