@@ -61,8 +61,6 @@ namespace MQXMLReaderEF
         {
             using (XmlReader reader = XmlReader.Create(filePath))
             {
-                XmlSerializerNamespaces ns = new XmlSerializerNamespaces();
-                ns.Add("ns0", "http://mdm.example/mdm/common");
 
                 XmlSerializer serializer = new XmlSerializer(typeof(MQXMLReaderEF.Models.Mt_queryRequest));
                 MQXMLReaderEF.Models.Mt_queryRequest query = serializer.Deserialize(reader) as MQXMLReaderEF.Models.Mt_queryRequest;
@@ -79,7 +77,6 @@ namespace MQXMLReaderEF
         {
             try
             {
-                string replacement = "";                  
 
                 MQXMLReaderEF.Models.Mt_queryRequest query = ReadXmlFileByPath(path);                
 
@@ -317,7 +314,6 @@ namespace MQXMLReaderEF
                     // With a three-letter extension pattern, GetFiles also matches longer
                     // extensions that begin with it, such as .xmlx.
                     FileInfo[] Files = di.GetFiles("*.xml");
-                    string _message = "";
 
                     if (Files.Any())
                     {
@@ -380,7 +376,7 @@ namespace MQXMLReaderEF
             button1.Enabled = false;
             Logger.WriteText("ReadXMLDir start ... ");
 
-            int res = await ReadXMLDir();
+            await ReadXMLDir();
 
             button1.Enabled = true;
         }
@@ -492,12 +488,12 @@ namespace MQXMLReaderEF
 
                 if (cfodata.Any())
                 {
-                    str.Append("CFO : " + cfodata.First().MDM_ID.ToString());
+                    str.Append("CFO : " + cfodata.First().MDM_ID);
                 }
 
                 if (clusterdata.Any())
                 {
-                    str.Append("CLUSTER : " + clusterdata.First().PORTAL_ID.ToString());
+                    str.Append("CLUSTER : " + clusterdata.First().PORTAL_ID);
                 }
 
                 if (str.Length == 0)
@@ -536,7 +532,7 @@ namespace MQXMLReaderEF
 
                 if (cfodata.Any())
                 {
-                    return cfodata.First().MDM_ID.ToString();
+                    return cfodata.First().MDM_ID;
                     
                 }
                 else
